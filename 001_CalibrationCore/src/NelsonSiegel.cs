@@ -1,0 +1,39 @@
+using System;
+
+namespace CalibrationCore
+{
+    /// <summary>
+    /// Yield curve with three betas and one gamma; gamma must be non-zero.
+    /// </summary>
+    public class NelsonSiegel : IBasicYieldCurve
+    {
+
+        NelsonSiegelConfiguration configuration;
+
+        public void SetConfiguration(IConfiguration config)
+        {
+            configuration = config as NelsonSiegelConfiguration;
+            if (configuration == null)
+            {
+                throw new ArgumentException();
+            }
+        }
+
+        /// <summary>
+        /// At t = 0 the terms divide by zero and the result is NaN, so callers should use t greater
+        /// than 0.
+        /// </summary>
+        public double GetValue(double t)
+        {
+            if (configuration == null)
+            {
+                throw new NullReferenceException("You have to setup configuration first");
+            }
+            return configuration.Beta0 +
+            (configuration.Beta1 + configuration.Beta2)*((1-Math.Exp(-t/configuration.Gamma))/(t/configuration.Gamma)) -
+            configuration.Beta2*Math.Exp(-t/configuration.Gamma);
+        }
+
+
+    }
+}
