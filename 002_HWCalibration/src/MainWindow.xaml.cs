@@ -94,9 +94,9 @@ namespace HWCalibration
             nsc.ValidityChanged += new Action<bool>(nsc_ValidityChanged);
             svc.ValidityChanged += new Action<bool>(svc_ValidityChanged);
 
-            // Select NS model
-            cbiNelsonSiegel.IsSelected = true;
+            // Select NS model; the handler is attached first, so that it reads the control's validity.
             cbConfigType.SelectionChanged += new SelectionChangedEventHandler(cbConfigType_SelectionChanged);
+            cbiNelsonSiegel.IsSelected = true;
 
             Localizate();
             CreateComboBoxItems();
@@ -297,6 +297,7 @@ namespace HWCalibration
             cbi = new ComboBoxItem();
             cbi.Content = Localization.RatioPrices;
             cbi.Tag = new WhatToFit(FitDeflection.Ratio, FitObject.Prices);
+            cbWhatToFit.Items.Add(cbi);
             
             cbi = new ComboBoxItem();
             cbi.Content = Localization.DeltaVolatilities;
@@ -306,6 +307,7 @@ namespace HWCalibration
             cbi = new ComboBoxItem();
             cbi.Content = Localization.RatioVolatilities;
             cbi.Tag = new WhatToFit(FitDeflection.Ratio, FitObject.Volatilities);
+            cbWhatToFit.Items.Add(cbi);
         }
 
         #endregion
