@@ -17,11 +17,11 @@ namespace Functions
     /// </summary>
     public class Verification
     {
-        private VerificationStrength strength;
-
+        /// <summary>
+        /// The strength changes nothing here, since no key is ever checked.
+        /// </summary>
         public Verification(VerificationStrength strength)
         {
-            this.strength = strength;
         }
 
         /// <summary>
