@@ -589,7 +589,7 @@ namespace HWCalibration
             calibrationStarted = !isEnabled;
             btnCalibrate.Content = isEnabled ? Localization.Calibrate : Localization.CancelCalibration;
 
-            btnImportSwaptionData.IsEnabled = isEnabled;
+            btnImportSwaptionData.IsEnabled = isEnabled && miImport.IsEnabled;
             btnEditSwaptionData.IsEnabled = isEnabled;
             brdrConfiguration.IsEnabled = isEnabled;
             cbSwapTerm.IsEnabled = isEnabled;
