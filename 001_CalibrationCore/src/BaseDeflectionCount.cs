@@ -47,6 +47,7 @@ namespace CalibrationCore {
             this.data = data;
             this.wtf = wtf;
             this.functions = new CalibrationFunctions(curve);
+            this.countEntireTable = true;
 
             this.CreateArrays();
         }

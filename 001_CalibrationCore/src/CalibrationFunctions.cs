@@ -10,8 +10,8 @@ namespace CalibrationCore {
         #region VARIABLES
         IBasicYieldCurve curve;
         /// <summary>
-        /// Shared stopping threshold for both Newton loops; it is near double precision, so the
-        /// fitted-price loop leans on its 1000-iteration cap.
+        /// Shared stopping threshold for both Newton loops; it is near double precision, so both
+        /// loops lean on their 1000-iteration caps.
         /// </summary>
         double tolerance = 1E-15;
         #endregion
@@ -188,9 +188,11 @@ namespace CalibrationCore {
             price = MarketPrice(newVol, term, theta);
             dPrice = MarketPriceDerivation(newVol, theta, term);
 
-            // This loop has no iteration cap; it only stops once the price matches within the
-            // tolerance.
+            // Stops once the price matches within the tolerance or after about 1000 steps, when
+            // the current volatility is used unchanged.
+            int iteration = 0;
             while (Math.Abs(price - OPprice) > this.tolerance) {
+                if (iteration++ > 1000) { break; }
                 double iv = newVol - (price - OPprice) / dPrice;
                 if (iv <= 0) {
                     newVol /= 2;

@@ -39,10 +39,9 @@ namespace CalibrationCore {
 
         #region METHODS
         /// <summary>
-        /// Serializes only this declared type; a Svensson instance passed here as its base type
-        /// goes through this method, not the hidden one.
+        /// Serializes only this declared type; SvenssonConfiguration overrides it for its own.
         /// </summary>
-        public bool Save(string path) {
+        public virtual bool Save(string path) {
             try {
                 using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None)) {
                     XmlSerializer serializer = new XmlSerializer(typeof(NelsonSiegelConfiguration));
@@ -58,7 +57,7 @@ namespace CalibrationCore {
         /// Overwrites the four parameters from file; returns false on any exception, including a
         /// missing file or malformed XML.
         /// </summary>
-        public bool Load(string path) {
+        public virtual bool Load(string path) {
             try {
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None)) {
                     NelsonSiegelConfiguration nsc;
@@ -106,10 +105,9 @@ namespace CalibrationCore {
 
         #region METHODS
         /// <summary>
-        /// Hides rather than overrides the base method, so the version called depends on the static
-        /// type of the reference.
+        /// Overrides the base method, so all six values are saved whatever the type of the reference.
         /// </summary>
-        new public bool Save(string path) {
+        public override bool Save(string path) {
             try {
                 using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None)) {
                     XmlSerializer serializer = new XmlSerializer(typeof(SvenssonConfiguration));
@@ -122,10 +120,10 @@ namespace CalibrationCore {
         }
 
         /// <summary>
-        /// Also hides the base Load; callers holding the base type restore only four of the six
+        /// Also overrides the base Load, so callers holding the base type restore all six
         /// parameters.
         /// </summary>
-        new public bool Load(string path) {
+        public override bool Load(string path) {
             try {
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None)) {
                     SvenssonConfiguration svc;

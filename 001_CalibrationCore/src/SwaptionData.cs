@@ -94,6 +94,9 @@ namespace CalibrationCore
             if (sample.StartsWith("\"")) hasQuationMarks = true; else hasQuationMarks = false;
             if (sample.Contains('.')) hasDecimalPoint = true; else hasDecimalPoint = false;
             GetCorrectPattern();
+            terms.Clear();
+            thetas.Clear();
+            this.buffer.Clear();
 
             byte[] buffer = Encoding.UTF8.GetBytes(DemoData.Data);
             using (MemoryStream demoStream = new MemoryStream(buffer))
@@ -116,14 +119,17 @@ namespace CalibrationCore
         }
 
         /// <summary>
-        /// Resets the percentage flag and line counter, but terms and thetas keep appending across
-        /// calls on the same instance.
+        /// Resets the percentage flag, the line counter, the terms and the thetas, so a second call
+        /// on the same instance replaces the table.
         /// </summary>
         public void Load(string filename)
         {
             dataPath = filename;
             percentage = false;
             lineCount = 0;
+            terms.Clear();
+            thetas.Clear();
+            buffer.Clear();
 
             if (!File.Exists(filename))
             {
@@ -391,7 +397,7 @@ namespace CalibrationCore
         {
             char[] small = new char[1000];
             StringBuilder builder = new StringBuilder();
-            using (FileStream stream = new FileStream(filename, FileMode.Open))
+            using (FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 using (StreamReader reader = new StreamReader(stream))
                 {

@@ -151,6 +151,11 @@ namespace CalibrationCore
                     tb.Style = (Style)this.FindResource("tbWeightStyle");
                     tb.Tag = "w;" + i + ";" + j;
                     tb.Text = swaptionData.Weights[i, j].ToString();
+                    if (!edit)
+                    {
+                        tb.IsReadOnly = true;
+                        tb.Background = SystemColors.ControlBrush;
+                    }
                     if (double.IsNaN(swaptionData.Weights[i, j]))
                     {
                         tb.Text = "-";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -65,7 +66,7 @@ namespace CalibrationCore {
         /// </summary>
         private void Load() {
             string firstLine;
-            using (FileStream fs = new FileStream(this.filename, FileMode.Open)) {
+            using (FileStream fs = new FileStream(this.filename, FileMode.Open, FileAccess.Read)) {
                 using (StreamReader reader = new StreamReader(fs)) {
                     firstLine = reader.ReadLine();
                     if (this.hasHeaders) {
@@ -129,8 +130,7 @@ namespace CalibrationCore {
                 rp = this.rpNonQuotationMarksComma;
             }
 
-            // The optional trailing separator is swallowed by the match and stripped later in
-            // parsing.
+            // The optional trailing separator is swallowed by the match and stripped in ParseDouble.
             rp += (isCommaSeparated) ? ",?" : ";?";
 
             return rp;
@@ -138,20 +138,20 @@ namespace CalibrationCore {
 
         /// <summary>
         /// Falls back to digit-by-digit parsing when the current culture rejects the decimal
-        /// separator.
+        /// separator; group separators are not accepted, so "1,5" is never read as 15.
         /// </summary>
         private double ParseDouble(string p) {
             double result = 0;
 
             if (hasQuationMarks) { p = p.Replace("\"", ""); }
-            p = p.Replace(";", "");
+            p = p.TrimEnd(';', ',');
 
-            if (Double.TryParse(p, out result)) {
+            if (Double.TryParse(p, NumberStyles.Float, CultureInfo.CurrentCulture, out result)) {
                 return result;
             } else {
                 if ((hasDecimalPoint && p.Contains(".")) || (!hasDecimalPoint && p.Contains(","))) {
                     string[] returnValue = p.Split(new char[] { ',', '.', 'e', 'E' });
-                    if ((returnValue.Length <= 2) && (returnValue.Length >= 3)) {
+                    if ((returnValue.Length < 2) || (returnValue.Length > 3)) {
                         throw new InvalidCastException("Invalid double format");
                     } else {
                         result = CalcAlg(returnValue[0]);
@@ -160,7 +160,7 @@ namespace CalibrationCore {
                         // Scales the fraction by its digit count: "25" becomes 25/100 = 0.25.
                         for (int i = 0; i < returnValue[1].Length; i++) { t /= 10d; }
 
-                        result += t;
+                        result += p.StartsWith("-") ? -t : t;
 
                         if (returnValue.Length == 3) {
                             double power = CalcAlg(returnValue[2]);
@@ -178,18 +178,19 @@ namespace CalibrationCore {
         }
 
         /// <summary>
-        /// Converts decimal digits to a long; a minus sign or any non-digit yields a wrong value
-        /// rather than an error.
+        /// Converts decimal digits with an optional leading sign to a long; any other non-digit
+        /// yields a wrong value rather than an error.
         /// </summary>
         private long CalcAlg(string input) {
             if (input.Contains(',')) { input = input.Replace(",", ""); }
             if (input.Contains(';')) { input = input.Replace(";", ""); }
+            long sign = input.StartsWith("-") ? -1 : 1;
 
             long result = 0;
-            foreach (char c in input) {
+            foreach (char c in input.TrimStart('-', '+')) {
                 result = (result * 10) + Convert.ToInt32(c - '0');
             }
-            return result;
+            return sign * result;
         }
 
         /// <summary>
@@ -199,19 +200,18 @@ namespace CalibrationCore {
         private void Analyze() {
             try {
                 string line;
-                using (FileStream fs = new FileStream(this.filename, FileMode.Open)) {
+                using (FileStream fs = new FileStream(this.filename, FileMode.Open, FileAccess.Read)) {
                     using (StreamReader reader = new StreamReader(fs)) {
                         line = reader.ReadLine();
-                        if (line.Contains("t") || line.Contains("T")) {
+                        if (line != null && (line.Contains("t") || line.Contains("T"))) {
                             this.hasHeaders = true;
                             line = reader.ReadLine();
                         }
                     }
                 }
 
-                // A file with only a header line leaves line null, which throws here rather than
-                // reporting an empty file.
-                if (line.Length == 0) { throw new InvalidDataException("Empty file!"); }
+                // An empty file, or one with only a header line, is reported as empty.
+                if (string.IsNullOrEmpty(line)) { throw new InvalidDataException("Empty file!"); }
 
                 if (line.Contains(';')) {
                     this.isCommaSeparated = false;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using CalibrationCore;
 using CalibrationCore.Calibration;
 using Xunit;
@@ -36,6 +37,25 @@ namespace CalibrationCore.Tests
             Assert.Throws<ArgumentException>(() => new NelsonSiegel().SetConfiguration(new OtherConfiguration()));
             Assert.Throws<ArgumentException>(() => new Svensson().SetConfiguration(new NelsonSiegelConfiguration()));
             Assert.Throws<NullReferenceException>(() => new NelsonSiegel().GetValue(1));
+        }
+
+        [Fact]
+        public void ATableCurveReadsDecimalCommasWhereTheCommaGroupsThousands()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                IBasicYieldCurve curve = new TableValues(TestFiles.Write("T;0,5;1,5;2,5\n0,03;-0,035;1,5e-2\n"));
+
+                Assert.Equal(0.03, curve.GetValue(0.5), 15);
+                Assert.Equal(-0.035, curve.GetValue(1.5), 15);
+                Assert.Equal(0.015, curve.GetValue(2.5), 15);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -54,6 +54,10 @@ namespace CalibrationCore.Tests
             VolatilitiesDC unknown = new VolatilitiesDC();
             unknown.Setup(curve, table, wtf, 3);
             Assert.Equal(whole.GetDeflection(0.1, 0.01), unknown.GetDeflection(0.1, 0.01));
+
+            // Set up again for the whole table, the single-term object compares every column.
+            single.Setup(curve, table, wtf);
+            Assert.Equal(whole.GetDeflection(0.1, 0.01), single.GetDeflection(0.1, 0.01));
         }
     }
 }

@@ -20,6 +20,13 @@ namespace CalibrationCore.Tests
             SvenssonConfiguration sv = new SvenssonConfiguration();
             Assert.True(sv.Load(svPath));
             Assert.Equal(new[] { 0.05, -0.02, 0.01, 0.003, 2.5, 7.5 }, new[] { sv.Beta0, sv.Beta1, sv.Beta2, sv.Beta3, sv.Gamma, sv.Gamma2 });
+
+            // Through the interface, Svensson's own Save and Load still keep all six values.
+            IConfiguration saved = new SvenssonConfiguration(0.04, -0.01, 0.02, 0.004, 3.5, 9.5);
+            Assert.True(saved.Save(svPath));
+            sv = new SvenssonConfiguration();
+            Assert.True(((IConfiguration)sv).Load(svPath));
+            Assert.Equal(new[] { 0.04, -0.01, 0.02, 0.004, 3.5, 9.5 }, new[] { sv.Beta0, sv.Beta1, sv.Beta2, sv.Beta3, sv.Gamma, sv.Gamma2 });
         }
 
         [Fact]

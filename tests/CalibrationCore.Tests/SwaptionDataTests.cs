@@ -20,6 +20,12 @@ namespace CalibrationCore.Tests
             Assert.Equal(new[,] { { 0.205, 0.18 }, { 0.19, 0.1725 } }, table.Data);
             Assert.Equal(new[,] { { 1.0, 0.5 }, { 0.25, 1.0 } }, table.Weights);
             Assert.Equal(data, table.DataPath);
+
+            // Loading again into the same object replaces the table.
+            table.Load(TestFiles.Write("Theta \\ Term,5\n2,20\n"));
+            Assert.Equal(new[] { 5 }, table.Terms);
+            Assert.Equal(new[] { 2.0 }, table.Thetas);
+            Assert.Equal(new[,] { { 0.2 } }, table.Data);
         }
 
         [Fact]
