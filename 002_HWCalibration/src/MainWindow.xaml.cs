@@ -332,20 +332,21 @@ namespace HWCalibration
             {
                 try
                 {
-                    // A new object is created before loading. If Load throws, swaptionData has
-                    // already been replaced, while the flags and combo boxes keep their earlier
-                    // state.
-                    swaptionData = new SwaptionData();
+                    // A new object is loaded and replaces swaptionData only once Load has
+                    // succeeded. If Load throws, the earlier data stay with the flags and combo
+                    // boxes that match them.
+                    SwaptionData importedData = new SwaptionData();
 
                     //Load data reader with weights if weights filename is specified, otherwise do it without weights.
                     if (dw.HasWeights)
                     {
-                        swaptionData.Load(dw.DataFilePath, dw.WeightsFilePath);
+                        importedData.Load(dw.DataFilePath, dw.WeightsFilePath);
                     }
                     else
                     {
-                        swaptionData.Load(dw.DataFilePath);
+                        importedData.Load(dw.DataFilePath);
                     }
+                    swaptionData = importedData;
 
                     //if data Reader isn't corrupted, continue
                     btnEditSwaptionData.IsEnabled = true;
@@ -631,7 +632,7 @@ namespace HWCalibration
 
                             string am = double.IsNaN(sa) ? string.Format("{0:15}", Localization.NotFound) : string.Format("{0:N15}", sa);
                             string sigmam = double.IsNaN(sSigma) ? string.Format("{0:15}", Localization.NotFound) : string.Format("{0:N15}", sSigma);
-                            string ssem = double.IsNaN(Deflection) ? string.Format("{0:15}", Localization.NotFound) : string.Format("{0:N15}", Deflection);
+                            string ssem = double.IsNaN(SSE) ? string.Format("{0:15}", Localization.NotFound) : string.Format("{0:N15}", SSE);
                             
                             tbA.Text = am;
                             tbSigma.Text = sigmam;
