@@ -94,9 +94,6 @@ namespace CalibrationCore
             if (sample.StartsWith("\"")) hasQuationMarks = true; else hasQuationMarks = false;
             if (sample.Contains('.')) hasDecimalPoint = true; else hasDecimalPoint = false;
             GetCorrectPattern();
-            terms.Clear();
-            thetas.Clear();
-            this.buffer.Clear();
 
             byte[] buffer = Encoding.UTF8.GetBytes(DemoData.Data);
             using (MemoryStream demoStream = new MemoryStream(buffer))
@@ -119,17 +116,14 @@ namespace CalibrationCore
         }
 
         /// <summary>
-        /// Resets the percentage flag, the line counter, the terms and the thetas, so a second call
-        /// on the same instance replaces the table.
+        /// Resets the percentage flag and line counter; the data header clears the terms and
+        /// thetas, so a second call on the same instance replaces the table.
         /// </summary>
         public void Load(string filename)
         {
             dataPath = filename;
             percentage = false;
             lineCount = 0;
-            terms.Clear();
-            thetas.Clear();
-            buffer.Clear();
 
             if (!File.Exists(filename))
             {
@@ -356,6 +350,13 @@ namespace CalibrationCore
         {
             char separator = isCommaSeparated ? ',' : ';';
             string[] headerData = header.Split(separator);
+            // A data header starts a new table, from a file or the demo text.
+            if (isData)
+            {
+                terms.Clear();
+                thetas.Clear();
+                buffer.Clear();
+            }
             for (int i = 1; i < headerData.Length; i++)
             {
                 // Header cells must be whole integers; a non-integer term aborts with
