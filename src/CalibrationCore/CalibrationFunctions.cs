@@ -79,7 +79,7 @@ namespace CalibrationCore {
         /// maturity), first solving for the critical point by Newton's method.
         /// </summary>
         public double FittedPrice(double a, double sigma, double theta, int term) {
-            double f_prim, f, to, to1, price, k;
+            double f, f_prim, to, price, k;
             double[] alpha = new double[term + 1];
             double[] P0 = new double[term + 1];
             double[] f0 = new double[term + 1];
@@ -102,36 +102,35 @@ namespace CalibrationCore {
                 f0[t] = A(a, sigma, theta, theta + t);
             }
 
-            f_prim = 0;
-            to = 0;
             f = 0;
+            to = 0;
+            f_prim = 0;
             for (int t = 0; t <= term; t++) {
-                // f_prim is the target value and f its derivative in to; the update below divides
+                // f is the target value and f_prim its derivative in to; the update below divides
                 // the former by the latter.
-                f_prim += alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
-                f -= f0[t] * alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
+                f += alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
+                f_prim -= f0[t] * alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
             }
 
             int iteration = 0;
-            while (Math.Abs(f_prim) > this.tolerance) {
+            while (Math.Abs(f) > this.tolerance) {
                 // Caps Newton at about 1000 steps; on reaching it the current estimate of to is
                 // used unchanged.
                 if (iteration++ > 1000) { break; }
-                to -= f_prim / f;
-                f_prim = 0;
+                to -= f / f_prim;
                 f = 0;
+                f_prim = 0;
                 for (int t = 0; t <= term; t++) {
-                    f_prim += alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
-                    f -= f0[t] * alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
+                    f += alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
+                    f_prim -= f0[t] * alpha[t] * P0[t] * Math.Exp(-0.5 * f0[t] * f0[t] - f0[t] * to);
                 }
             }
 
-            to1 = to;
             price = 0;
 
             NormInvariant func = new NormInvariant();
             for (int t = 0; t <= term; t++) {
-                price += alpha[t] * P0[t] * func.MyNormSDistribution(to1 + f0[t]);
+                price += alpha[t] * P0[t] * func.MyNormSDistribution(to + f0[t]);
             }
 
             return price;
@@ -176,11 +175,11 @@ namespace CalibrationCore {
             R = k;
 
             for (int t = 1; t <= term; t++) {
-                minPrice += P0t(theta + t) * R;
-                maxPrice += P0t(theta + t) * (k - R);
+                maxPrice += P0t(theta + t) * R;
+                minPrice += P0t(theta + t) * (k - R);
             }
 
-            if ((OPprice <= maxPrice) || (OPprice >= minPrice)) { return -1; }
+            if ((OPprice <= minPrice) || (OPprice >= maxPrice)) { return -1; }
 
             // Steps that would make volatility non-positive are replaced by halving, keeping the
             // volatility above zero.
