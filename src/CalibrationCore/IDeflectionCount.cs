@@ -8,8 +8,8 @@ namespace CalibrationCore
     public interface IDeflectionCount
     {
         /// <summary>
-        /// The overload with T presumably fixes a horizon; both prepare the curve, market data and
-        /// fit choice before GetDeflection.
+        /// The overload with T compares that swap term's column alone; both prepare the curve,
+        /// market data and fit choice before GetDeflection.
         /// </summary>
         void Setup(IBasicYieldCurve curve, SwaptionData data, WhatToFit wtf, int T);
         void Setup(IBasicYieldCurve curve, SwaptionData data, WhatToFit wtf);

@@ -95,8 +95,8 @@ namespace CalibrationCore
             if (sample.Contains('.')) hasDecimalPoint = true; else hasDecimalPoint = false;
             GetCorrectPattern();
 
-            byte[] buffer = Encoding.UTF8.GetBytes(DemoData.Data);
-            using (MemoryStream demoStream = new MemoryStream(buffer))
+            byte[] bytes = Encoding.UTF8.GetBytes(DemoData.Data);
+            using (MemoryStream demoStream = new MemoryStream(bytes))
             {
                 using (StreamReader reader = new StreamReader(demoStream))
                 {
@@ -402,8 +402,8 @@ namespace CalibrationCore
             {
                 using (StreamReader reader = new StreamReader(stream))
                 {
-                    int success = reader.Read(small, 0, 1000);
-                    for (int i = 0; i < success; i++)
+                    int count = reader.Read(small, 0, small.Length);
+                    for (int i = 0; i < count; i++)
                     {
                         builder.Append(small[i]);
                     }

@@ -28,7 +28,7 @@ namespace CalibrationCore {
         List<double> headers = new List<double>();
 
         /// <summary>
-        /// Declared working state; the parsing path shown reads only index, the lists and the
+        /// Declared working state that nothing reads; parsing uses only index, the lists and the
         /// dictionary.
         /// </summary>
         Queue<double> numbersQueue = new Queue<double>(200);
@@ -150,27 +150,27 @@ namespace CalibrationCore {
                 return result;
             } else {
                 if ((hasDecimalPoint && p.Contains(".")) || (!hasDecimalPoint && p.Contains(","))) {
-                    string[] returnValue = p.Split(new char[] { ',', '.', 'e', 'E' });
-                    if ((returnValue.Length < 2) || (returnValue.Length > 3)) {
+                    string[] parts = p.Split(new char[] { ',', '.', 'e', 'E' });
+                    if ((parts.Length < 2) || (parts.Length > 3)) {
                         throw new InvalidCastException("Invalid double format");
                     } else {
-                        result = CalcAlg(returnValue[0]);
+                        result = ParseDigits(parts[0]);
 
-                        double t = CalcAlg(returnValue[1]);
+                        double t = ParseDigits(parts[1]);
                         // Scales the fraction by its digit count: "25" becomes 25/100 = 0.25.
-                        for (int i = 0; i < returnValue[1].Length; i++) { t /= 10d; }
+                        for (int i = 0; i < parts[1].Length; i++) { t /= 10d; }
 
                         result += p.StartsWith("-") ? -t : t;
 
-                        if (returnValue.Length == 3) {
-                            double power = CalcAlg(returnValue[2]);
+                        if (parts.Length == 3) {
+                            double power = ParseDigits(parts[2]);
                             power = Math.Pow(10, power);
 
                             result *= power;
                         }
                     }
                 } else {
-                    result = CalcAlg(p);
+                    result = ParseDigits(p);
                 }
             }
 
@@ -181,7 +181,7 @@ namespace CalibrationCore {
         /// Converts decimal digits with an optional leading sign to a long; any other non-digit
         /// yields a wrong value rather than an error.
         /// </summary>
-        private long CalcAlg(string input) {
+        private long ParseDigits(string input) {
             if (input.Contains(',')) { input = input.Replace(",", ""); }
             if (input.Contains(';')) { input = input.Replace(";", ""); }
             long sign = input.StartsWith("-") ? -1 : 1;
