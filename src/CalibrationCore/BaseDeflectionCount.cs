@@ -118,9 +118,7 @@ namespace CalibrationCore {
         private void CountDeltaDeflections() {
             for (int i = 0; i < this.marketData.GetLength(0); i++) {
                 for (int j = 0; j < this.marketData.GetLength(1); j++) {
-                    double temp = (marketData[i, j] - fittedData[i, j]);
-
-                    this.deltaDeflections[i, j] = temp;
+                    this.deltaDeflections[i, j] = marketData[i, j] - fittedData[i, j];
                 }
             }
         }
@@ -128,9 +126,7 @@ namespace CalibrationCore {
         private void CountRatioDeflections() {
             for (int i = 0; i < this.marketData.GetLength(0); i++) {
                 for (int j = 0; j < this.marketData.GetLength(1); j++) {
-                    double temp = (fittedData[i, j] / marketData[i, j]);
-
-                    this.ratioDeflections[i, j] = temp;
+                    this.ratioDeflections[i, j] = fittedData[i, j] / marketData[i, j];
                 }
             }
         }

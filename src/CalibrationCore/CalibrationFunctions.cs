@@ -50,9 +50,7 @@ namespace CalibrationCore {
         /// </summary>
         private double P0t(double t) {
             double tSpotRate = curve.GetValue(t);
-            double expValue = Math.Exp(-t * tSpotRate);
-
-            return expValue;
+            return Math.Exp(-t * tSpotRate);
         }
 
         /// <summary>

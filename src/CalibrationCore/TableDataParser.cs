@@ -188,7 +188,7 @@ namespace CalibrationCore {
 
             long result = 0;
             foreach (char c in input.TrimStart('-', '+')) {
-                result = (result * 10) + Convert.ToInt32(c - '0');
+                result = (result * 10) + (c - '0');
             }
             return sign * result;
         }

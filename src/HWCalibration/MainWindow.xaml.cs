@@ -245,7 +245,7 @@ namespace HWCalibration
         private void UpdateSolverSettings(SolverSettings solverSettings)
         {
             tbSolverA.Text = solverSettings.A.ToString();
-            tbSolverAMax.Text = solverSettings.MaxA.ToString().ToString();
+            tbSolverAMax.Text = solverSettings.MaxA.ToString();
             tbSolverAMin.Text = solverSettings.MinA.ToString();
             
             tbSolverSigma.Text = solverSettings.Sigma.ToString();
@@ -555,11 +555,10 @@ namespace HWCalibration
                 solver.SolverIterated += solver_SolverIterated;
                 solver.SolveX = xVariable;
                 solver.SolveY = yVariable;
-                Action<int, double, double, double> solverDone = SolverDone;
                 // BeginSolve returns at once and the solver reports back through SolverIterated
-                // and solverDone. Until SolverDone runs, calibrationStarted stays true and this
+                // and SolverDone. Until SolverDone runs, calibrationStarted stays true and this
                 // button acts as Cancel.
-                solver.BeginSolve(A, Sigma, solverDone);
+                solver.BeginSolve(A, Sigma, SolverDone);
             }
             else
             {
