@@ -22,10 +22,10 @@ namespace HWCalibration
             {
                 using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None))
                 {
-                    using (StreamReader sw = new StreamReader(fs))
+                    using (StreamReader sr = new StreamReader(fs))
                     {
                         // ReadLine returns null for an empty file. Only the first line is used.
-                        result = sw.ReadLine();
+                        result = sr.ReadLine();
                     }
                 }
             }
